@@ -1,0 +1,16 @@
+namespace WelmeTixInterfaces
+{
+    /// <summary>
+    /// The value of one template field.
+    /// </summary>
+    public class FieldData
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+
+        public FieldData Clone()
+        {
+            return (FieldData)MemberwiseClone();
+        }
+    }
+}
