@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using WelmeTixCode;
-using WelmeTixData.Forms2023;
 using WelmeTixInterfaces;
 using WelmeTixInterfaces.Forms2023;
 using static WelmeTixCode.FormHelpers;
@@ -69,9 +68,7 @@ namespace LanviLor.Forms2023
             List<List<FieldData>> entries = new List<List<FieldData>>();
             foreach (var printable in forms1099C)
             {
-                _1099_C form = printable as _1099_C;
-                List<FieldData> formData = form.ToFieldData();
-                entries.Add(formData);
+                entries.Add(printable.ToFieldData());
             }
 
             // Scan-only selects the branch that repeats a record per slot. With one slot, this is
@@ -117,9 +114,7 @@ namespace LanviLor.Forms2023
             List<List<FieldData>> entries = new List<List<FieldData>>();
             foreach (var printable in forms1099C)
             {
-                _1099_C form = printable as _1099_C;
-                List<FieldData> formData = form.ToFieldData();
-                entries.Add(formData);
+                entries.Add(printable.ToFieldData());
             }
 
             List<List<FieldData>> formEntries = FillFormsData(entries, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ScanOnly, parameters.DefaultData);
