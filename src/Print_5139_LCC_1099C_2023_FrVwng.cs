@@ -36,16 +36,12 @@ namespace LanviLor.Forms2023
         /// <returns>Filtered list</returns>
         public List<I_1099_C> ExtractOperableItems(List<object> objects)
         {
-            Type type = typeof(I_1099_C);
-
             // Filters by runtime type. Non-1099-C objects are skipped silently, and order is
             // preserved.
-            List<I_1099_C> forms = objects
-                .Where(q => type.IsAssignableFrom(q.GetType()))
+            return objects
+                .Where(q => typeof(I_1099_C).IsAssignableFrom(q.GetType()))
                 .Select(q => (I_1099_C)q)
                 .ToList();
-            
-            return forms;
         }
 
         /// <summary>
