@@ -71,10 +71,9 @@ namespace LanviLor.Forms2023
             // give one page per record.
             List<List<FieldData>> formEntries = FillFormsData(entries, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ScanOnly, parameters.DefaultData);
 
-            Assembly MyAssembly = Assembly.GetExecutingAssembly();
-            Stream myFile = MyAssembly.GetManifestResourceStream(RESOURCE_NAME);
+            Stream template = Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME);
 
-            Generate generate = new Generate(myFile, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Official);
+            Generate generate = new Generate(template, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Official);
 
             foreach (List<FieldData> formEntry in formEntries)
             {
@@ -115,10 +114,9 @@ namespace LanviLor.Forms2023
 
             List<List<FieldData>> formEntries = FillFormsData(entries, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ScanOnly, parameters.DefaultData);
 
-            Assembly MyAssembly = Assembly.GetExecutingAssembly();
-            Stream myFile = MyAssembly.GetManifestResourceStream(RESOURCE_NAME);
+            Stream template = Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME);
 
-            Generate generate = new Generate(myFile, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Official);
+            Generate generate = new Generate(template, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Official);
 
             foreach (List<FieldData> formEntry in formEntries)
             {
